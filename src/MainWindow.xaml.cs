@@ -15,10 +15,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Threading;
 using System.Windows.Threading;
-using Norremex.Communication.Command;
 using Norremex.Converters;
 using Norremex.Gpro.Properties;
-using Norremex.Gpro.Resources;
 
 namespace Norremex.Gpro
 {

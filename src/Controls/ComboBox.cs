@@ -1,0 +1,6 @@
+namespace Norremex.Controls
+{
+    public class ComboBox : System.Windows.Controls.ComboBox
+    {
+    }
+}

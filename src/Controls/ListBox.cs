@@ -1,0 +1,6 @@
+namespace Norremex.Controls
+{
+    public class ListBox : System.Windows.Controls.ListBox
+    {
+    }
+}
