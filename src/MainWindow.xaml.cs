@@ -43,6 +43,8 @@ namespace Norremex.Gpro
             Global.xmlDocument = (XmlDataProvider)FindResource("xmlLanguageProvider");
             InitializeComponent();
             Log.LogState = false;
+            Global.setBinding(MainPanel, IsEnabledProperty, Global.Config, "MainPanelIsEnabled",
+                BindingMode.OneWay);
             Global.setBinding(HomePanel, VisibilityProperty, Global.Config, "HomePanelVisibility",
                 BindingMode.OneWay);
             Global.setBinding(DisclaimerPanel, VisibilityProperty, Global.Config, "DisclaimerPanelVisibility",

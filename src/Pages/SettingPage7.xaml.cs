@@ -138,9 +138,9 @@ namespace Norremex.Gpro.Pages
                 if ((gov_mode == 0) || (aux1 < 1024))
                     return 0;
 
-                // For example, Aux1 = 1424 and ratio 8 give (12.5 * 400 + 10000) / 8 = 15000 / 8 =
-                // 1875.
-                return (decimal)((int)((12.5 * (aux1 - 1024) + 10000) / Decimal.ToDouble(gear_ratio)));
+                // For example, Aux1 = 1424 and ratio 8 give (2.5 * 400 + 10000) / 8 = 11000 / 8 =
+                // 1375.
+                return (decimal)((int)((2.5 * (aux1 - 1024) + 10000) / Decimal.ToDouble(gear_ratio)));
             }
 
             public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
