@@ -57,8 +57,17 @@ namespace Norremex.Gpro.Tests
         [Fact]
         public void Connect_and_verify_reads_the_device()
         {
-            foreach (var p in Global.Informations.GetProperties(DataType.SettingData)) device.Settings[address(p)] = p.maxValue;
-            foreach (var p in Global.Informations.GetProperties(DataType.ParameterData)) device.Parameters[address(p)] = p.minValue;
+            // The program's own values are set apart from the device's, so each must be read.
+            foreach (var p in Global.Informations.GetProperties(DataType.SettingData))
+            {
+                device.Settings[address(p)] = p.maxValue;
+                p.Value = -1;
+            }
+            foreach (var p in Global.Informations.GetProperties(DataType.ParameterData))
+            {
+                device.Parameters[address(p)] = p.minValue;
+                p.Value = -1;
+            }
             Global.Informations.Clear();
 
             Assert.Equal(BootState.Application, Global.commProcess.AskBootState());
