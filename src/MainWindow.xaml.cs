@@ -391,11 +391,11 @@ namespace Norremex.Gpro
             Global.Config.UpdateFailedPanelVisibility = Visibility.Collapsed;
             Global.Config.UpdatingPanelVisibility = Visibility.Visible;
             // A new UpdateInfo is made and bound for each update, so text and progress start from
-            // scratch. The transfer runs on its own thread.
+            // scratch. The transfer runs on its own background thread, so closing the window ends it.
             updateInfo = new UpdateInfo();
             Global.setBinding(txtUpdating, TextBlock.TextProperty, updateInfo, "StateText", BindingMode.OneWay);
             Global.setBinding(barUpdating, RangeBase.ValueProperty, updateInfo, "StatePercent", BindingMode.OneWay);
-            var ft = new Thread(UpdatingThread);
+            var ft = new Thread(UpdatingThread) { IsBackground = true };
             ft.Start();
             return true;
         }
@@ -405,7 +405,7 @@ namespace Norremex.Gpro
             // The firmware image is read from an application resource, and its length sets the
             // binary size sent to the device.
             var uri = new Uri("/G_pro 1.0.14.bin", UriKind.Relative);
-            var sr = (UnmanagedMemoryStream) Application.GetResourceStream(uri).Stream;
+            using var sr = (UnmanagedMemoryStream) Application.GetResourceStream(uri).Stream;
             var length = (int) sr.Length;
             updateInfo.StateText = "Initial Device";
             bool? isReset = Global.commProcess.SendReset(BootState.BootLoader);
@@ -427,8 +427,10 @@ namespace Norremex.Gpro
                 Thread.Sleep(400);
             }
             // This calls comPortExist directly every 200 ms until a port opens. There is no
-            // attempt limit, and the loop ends only when ConnState becomes true. A successful open
-            // also replaces Global.commProcess, so the calls below talk to the reopened port.
+            // attempt limit, and the loop ends only when ConnState becomes true. The accepted reset
+            // closed the port, so ConnState is cleared first. A successful open also replaces
+            // Global.commProcess, so the calls below talk to the reopened port.
+            ConnState = false;
             do
             {
                 updateInfo.StateText += ".";
@@ -437,8 +439,12 @@ namespace Norremex.Gpro
             }
             while (!ConnState);
             updateInfo.StateText = "Updating...";
+            // A refused or unanswered step below ends the update as Failed, as the final reset does.
             if (!Global.commProcess.SetBinarySize(length))
             {
+                updateInfo.StateText = "Failed";
+                Thread.Sleep(2000);
+                loseConnected();
                 return;
             }
             // The device reports the packet size, and that sets the buffer size. The last Read may
@@ -453,6 +459,10 @@ namespace Norremex.Gpro
                 var rl = sr.Read(sr_array, 0, packetsize);
                 if (!Global.commProcess.SendBinary(sr_array, 0, rl))
                 {
+                    Log.LogState = true;
+                    updateInfo.StateText = "Failed";
+                    Thread.Sleep(2000);
+                    loseConnected();
                     return;
                 }
                 p += rl;
