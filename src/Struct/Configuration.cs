@@ -30,44 +30,7 @@ namespace Norremex.Gpro.Struct
         }
 
 
-        /// <summary>
-        /// Backing delegate for PropertyChanged; the setters invoke it directly.
-        /// </summary>
-        PropertyChangedEventHandler propertyChanged;
-        public event PropertyChangedEventHandler PropertyChanged
-        {
-            add
-            {
-                // Delegate.Combine returns a new delegate and leaves the old one unchanged, so the
-                // result is stored only if the field still holds the value read. If another thread
-                // changed it in between, CompareExchange returns that newer value and the loop
-                // combines again from it, so no subscription is lost.
-                PropertyChangedEventHandler current, expected;
-                current = propertyChanged;
-                do
-                {
-                    expected = current;
-                    PropertyChangedEventHandler combined = (PropertyChangedEventHandler)Delegate.Combine(expected, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, combined, expected);
-                }
-                while (current != expected);
-            }
-
-            remove
-            {
-                // Same retry loop as add. Removing a handler that was never added leaves the list
-                // as it was and still ends the loop.
-                PropertyChangedEventHandler current, expected;
-                current = propertyChanged;
-                do
-                {
-                    expected = current;
-                    PropertyChangedEventHandler remaining = (PropertyChangedEventHandler)Delegate.Remove(expected, value);
-                    current = System.Threading.Interlocked.CompareExchange(ref propertyChanged, remaining, expected);
-                }
-                while (current != expected);
-            }
-        }
+        public event PropertyChangedEventHandler PropertyChanged;
 
         bool onConnected;
         public bool OnConnected
@@ -79,7 +42,7 @@ namespace Norremex.Gpro.Struct
                 // Every assignment raises the event, even when the new value equals the old one.
                 // The name string must match the property name exactly, or bindings to it stop
                 // updating; rename both together.
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("OnConnected"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("OnConnected"));
             }
         }
 
@@ -93,7 +56,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 _MainPageNo = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("MainPageNo"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("MainPageNo"));
             }
         }
 
@@ -104,7 +67,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 _SetupPageNo = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("SetupPageNo"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("SetupPageNo"));
             }
         }
 
@@ -119,7 +82,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 _btnParameterIsEnabled = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("btnParameterIsEnabled"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("btnParameterIsEnabled"));
             }
         }
 
@@ -130,7 +93,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 _btnSettingIsEnabled = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("btnSettingIsEnabled"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("btnSettingIsEnabled"));
             }
         }
 
@@ -141,7 +104,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 mainPanelIsEnabled = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("MainPanelIsEnabled"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("MainPanelIsEnabled"));
             }
         }
 
@@ -156,7 +119,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 homePanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("HomePanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("HomePanelVisibility"));
             }
         }
 
@@ -168,7 +131,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 disclaimerPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("DisclaimerPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("DisclaimerPanelVisibility"));
             }
         }
 
@@ -179,7 +142,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 grayScaleMaskVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("GrayScaleMaskVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("GrayScaleMaskVisibility"));
             }
         }
 
@@ -190,7 +153,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 setBTPWPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("SetBTPWPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("SetBTPWPanelVisibility"));
             }
         }
 
@@ -201,7 +164,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 reUpdatePanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("ReUpdatePanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("ReUpdatePanelVisibility"));
             }
         }
 
@@ -212,7 +175,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 searchingPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("SearchingPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("SearchingPanelVisibility"));
             }
         }
 
@@ -223,7 +186,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 fwVersionPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("FwVersionPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("FwVersionPanelVisibility"));
             }
         }
 
@@ -234,7 +197,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 needUpdatePanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("NeedUpdatePanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("NeedUpdatePanelVisibility"));
             }
         }
 
@@ -245,7 +208,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 updateFailedPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("UpdateFailedPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("UpdateFailedPanelVisibility"));
             }
         }
 
@@ -256,7 +219,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 updatingPanelVisibility = value;
-                if (propertyChanged != null) propertyChanged(this, new PropertyChangedEventArgs("UpdatingPanelVisibility"));
+                if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("UpdatingPanelVisibility"));
             }
         }
     }
