@@ -79,8 +79,7 @@ namespace Norremex.Gpro.Struct
             set
             {
                 /* adjust */
-                float UIValue = value * this.zoom + offset;
-                this.value = UIValue;
+                this.value = value * this.zoom + offset;
 
                 if (this.propertyChanged != null)
                     this.propertyChanged(this, new PropertyChangedEventArgs("UIValue"));
