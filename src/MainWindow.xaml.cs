@@ -83,8 +83,6 @@ namespace Norremex.Gpro
                 BindingMode.OneWay, new ToVersionConverter("V"));
             Global.setBinding(txtFwVersion, TextBlock.TextProperty, Global.Informations, "FwVersion",
                 BindingMode.OneWay, new ToVersionConverter("V"));
-            Global.setBinding(txtSwVersion, TextBlock.TextProperty, Global.Informations, "SwVersion",
-                BindingMode.OneWay, new ToVersionConverter("V"));
             Global.setBinding(txtFwVersion_NU, TextBlock.TextProperty, Global.Informations, "FwVersion",
                 BindingMode.OneWay, new ToVersionConverter("V"));
             Global.setBinding(txtSwVersion_UF, TextBlock.TextProperty, Global.Informations, "SwVersion",
@@ -281,15 +279,15 @@ namespace Norremex.Gpro
             switch (bootState)
             {
                 case BootState.BootLoader:
-                    var boolReset = Global.commProcess.SendReset(BootState.Application);
-                    if (!boolReset.HasValue)
+                    var isReset = Global.commProcess.SendReset(BootState.Application);
+                    if (!isReset.HasValue)
                     {
                         return false;
                     }
                     // The boot loader accepted the reset to the application. Returning false
                     // closes the port, and the search keeps running so the device is found again
                     // once it has restarted.
-                    if (boolReset.Value && boolReset != null)
+                    if (isReset.Value)
                     {
                         return false;
                     }
@@ -300,14 +298,14 @@ namespace Norremex.Gpro
                     return true;
 
                 case BootState.Application:
-                    var boolcheckV = checkFWVersion();
-                    if (!boolcheckV.HasValue)
+                    var isVersionMatched = checkFWVersion();
+                    if (!isVersionMatched.HasValue)
                     {
                         return false;
                     }
                     // On a version mismatch, searching stops and the need-update panel waits for
                     // the user instead of settings being read.
-                    if (!boolcheckV.Value && boolcheckV != null)
+                    if (!isVersionMatched.Value)
                     {
                         Global.Config.NeedUpdatePanelVisibility = Visibility.Visible;
                         return true;
