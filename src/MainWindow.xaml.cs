@@ -403,8 +403,8 @@ namespace Norremex.Gpro
             // The firmware image is read from an application resource, and its length sets the
             // binary size sent to the device.
             var uri = new Uri("/G_pro 1.0.14.bin", UriKind.Relative);
-            using var sr = (UnmanagedMemoryStream) Application.GetResourceStream(uri).Stream;
-            var length = (int) sr.Length;
+            using var image = Application.GetResourceStream(uri).Stream;
+            var length = (int) image.Length;
             updateInfo.StateText = "Initial Device";
             bool? isReset = Global.commProcess.SendReset(BootState.BootLoader);
             // On failure, the message stays visible for 2 s before the window resets and searches
@@ -446,16 +446,16 @@ namespace Norremex.Gpro
                 return;
             }
             // The device reports the packet size, and that sets the buffer size. The last Read may
-            // return fewer bytes, so only rl bytes are sent and counted.
+            // return fewer bytes, so only readLength bytes are sent and counted.
             var packetsize = Global.commProcess.AskPacketSize();
             // Logging is switched off for the packet loop and back on after it.
             Log.LogState = false;
-            var sr_array = new byte[packetsize];
-            var p = 0;
-            while (p < length)
+            var packet = new byte[packetsize];
+            var sentLength = 0;
+            while (sentLength < length)
             {
-                var rl = sr.Read(sr_array, 0, packetsize);
-                if (!Global.commProcess.SendBinary(sr_array, 0, rl))
+                var readLength = image.Read(packet, 0, packetsize);
+                if (!Global.commProcess.SendBinary(packet, 0, readLength))
                 {
                     Log.LogState = true;
                     updateInfo.StateText = "Failed";
@@ -463,12 +463,12 @@ namespace Norremex.Gpro
                     loseConnected();
                     return;
                 }
-                p += rl;
+                sentLength += readLength;
                 // StatePercent is scaled to 98 so the bar only reaches 100 after the final reset
-                // to the application succeeds. For example, with a 40000-byte image and p = 20000,
-                // it shows 98 * 20000 / 40000 = 49. The product 98 * p is int arithmetic, so it
-                // stays exact only while the image is under about 21.9 MB.
-                updateInfo.StatePercent = (98 * p) / length;
+                // to the application succeeds. For example, with a 40000-byte image and sentLength =
+                // 20000, it shows 98 * 20000 / 40000 = 49. The product 98 * sentLength is int
+                // arithmetic, so it stays exact only while the image is under about 21.9 MB.
+                updateInfo.StatePercent = (98 * sentLength) / length;
             }
             Log.LogState = true;
             if (Global.commProcess.SendReset(BootState.Application) == true)
