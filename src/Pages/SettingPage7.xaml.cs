@@ -23,60 +23,59 @@ namespace Norremex.Gpro.Pages
             Global.setBinding(Gear_Ratio, TextBox.TextProperty, Global.Informations.GetSettingProperty(SettingName.Gear_Ratio), "UIValue");
 
 
-            // QQQ's visibility follows whether Gear_Ratio has keyboard focus, through
+            // btnGearRatioOK's visibility follows whether Gear_Ratio has keyboard focus, through
             // VisibilityConverter. Hidden keeps its layout space while it is not shown.
-            System.Windows.Data.Binding b2 = new System.Windows.Data.Binding("IsFocused");
-            b2.ElementName = "Gear_Ratio";
-            b2.Mode = System.Windows.Data.BindingMode.OneWay;
-            VisibilityConverter vc2 = new VisibilityConverter(true, Visibility.Visible, Visibility.Hidden);
-            b2.Converter = vc2;
-            QQQ.SetBinding(Button.VisibilityProperty, b2);
+            System.Windows.Data.Binding focusBinding = new System.Windows.Data.Binding("IsFocused");
+            focusBinding.ElementName = "Gear_Ratio";
+            focusBinding.Mode = System.Windows.Data.BindingMode.OneWay;
+            focusBinding.Converter = new VisibilityConverter(true, Visibility.Visible, Visibility.Hidden);
+            btnGearRatioOK.SetBinding(Button.VisibilityProperty, focusBinding);
 
 
             // Engine speed is recomputed when the governor mode or the Aux1 channel changes. The
             // order of the two bindings sets values[0] and values[1] in EngineRPMConverter.
-            System.Windows.Data.MultiBinding b3 = new MultiBinding();
-            b3.Mode = BindingMode.OneWay;
-            b3.Converter = new EngineRPMConverter();
-            b3.Bindings.Add(new Binding()
+            System.Windows.Data.MultiBinding engineRpmBinding = new MultiBinding();
+            engineRpmBinding.Mode = BindingMode.OneWay;
+            engineRpmBinding.Converter = new EngineRPMConverter();
+            engineRpmBinding.Bindings.Add(new Binding()
             {
                 Path = new PropertyPath("UIValue"),
                 Mode = BindingMode.OneWay,
                 Source = Global.Informations.GetSettingProperty(SettingName.Governor_Mode)
             });
-            b3.Bindings.Add(new Binding()
+            engineRpmBinding.Bindings.Add(new Binding()
             {
                 Path = new PropertyPath("Value"),
                 Mode = BindingMode.OneWay,
                 Source = Global.Informations.GetRadioProperty(Radio.Aux1)
             });
-            Engin_RPM.SetBinding(Norremex.Controls.NumericBox.ValueProperty, b3);
+            Engine_RPM.SetBinding(Norremex.Controls.NumericBox.ValueProperty, engineRpmBinding);
 
             // Same inputs as engine speed, plus the Gear_Ratio box's Value. It is added third, so
             // it arrives as values[2].
-            System.Windows.Data.MultiBinding b5 = new MultiBinding();
-            b5.Mode = BindingMode.OneWay;
-            b5.Converter = new BladeRPMConverter();
-            b5.Bindings.Add(new Binding()
+            System.Windows.Data.MultiBinding bladeRpmBinding = new MultiBinding();
+            bladeRpmBinding.Mode = BindingMode.OneWay;
+            bladeRpmBinding.Converter = new BladeRPMConverter();
+            bladeRpmBinding.Bindings.Add(new Binding()
             {
                 Path = new PropertyPath("UIValue"),
                 Mode = BindingMode.OneWay,
                 Source = Global.Informations.GetSettingProperty(SettingName.Governor_Mode)
             });
-            b5.Bindings.Add(new Binding()
+            bladeRpmBinding.Bindings.Add(new Binding()
             {
                 Path = new PropertyPath("Value"),
                 Mode = BindingMode.OneWay,
                 Source = Global.Informations.GetRadioProperty(Radio.Aux1)
             });
-            b5.Bindings.Add(new Binding()
+            bladeRpmBinding.Bindings.Add(new Binding()
             {
                 Path = new PropertyPath("Value"),
                 Mode = BindingMode.OneWay,
                 ElementName = "Gear_Ratio"
             });
 
-            Blade_RPM.SetBinding(Norremex.Controls.NumericBox.ValueProperty, b5);
+            Blade_RPM.SetBinding(Norremex.Controls.NumericBox.ValueProperty, bladeRpmBinding);
             Global.setRadioSlider(Aux1);
 
         }
