@@ -84,7 +84,7 @@ namespace Norremex.Gpro.Pages
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             Log.ToConsole(LogMsgType.Incoming, "SettingPage1 Loaded");
-            Global.Informations.Page = 2;
+            Global.Informations.Page = (int)GproPage.Setting1;
             Global.Informations.ALE_isInUsed = false;
             Global.Informations.ELE_isInUsed = false;
             Global.Informations.PIT_isInUsed = false;

@@ -21,8 +21,6 @@ namespace Norremex.Gpro.Pages
             Global.setSettingSlider(Rud_Llimit);
             Global.setSettingSlider(Rud_Rlimit);
 
-            Global.Informations.GetSettingProperty(SettingName.Servo_Rev_Rud);
-
             Binding binding = new Binding("UIValue")
             {
                 Source = Global.Informations.GetRadioProperty(Radio.Rud),
@@ -46,7 +44,7 @@ namespace Norremex.Gpro.Pages
         {
             Log.ToConsole(LogMsgType.Incoming, "SettingPage6 Loaded");
             // This page marks only the rudder as in use, and clears the other four flags.
-            Global.Informations.Page = 12;
+            Global.Informations.Page = (int)GproPage.Setting6;
 
             Global.Informations.ALE_isInUsed = false;
             Global.Informations.ELE_isInUsed = false;
