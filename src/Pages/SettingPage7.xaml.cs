@@ -161,7 +161,7 @@ namespace Norremex.Gpro.Pages
             Global.Informations.ELE_isInUsed = false;
             Global.Informations.PIT_isInUsed = false;
             Global.Informations.RUD_isInUsed = false;
-            Global.Informations.THR_isInUsed = (Global.Informations.GetSettingProperty(SettingName.Governor_Mode).UIValue == 1) ? true : false ;
+            Global.Informations.THR_isInUsed = Global.Informations.GetSettingProperty(SettingName.Governor_Mode).UIValue == 1;
         }
 
         private void GovernorModeListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -172,7 +172,7 @@ namespace Norremex.Gpro.Pages
             SettingName name = (SettingName)Enum.Parse(typeof(SettingName), lb.Name);
             // The throttle flag is refreshed before the connection check, so it follows the mode
             // even offline.
-            Global.Informations.THR_isInUsed = ((int)Global.Informations.GetSettingProperty(name).UIValue == 1) ? true : false;
+            Global.Informations.THR_isInUsed = (int)Global.Informations.GetSettingProperty(name).UIValue == 1;
 
             if ((Global.commProcess == null) || (!Global.Config.OnConnected))
                 return;
@@ -217,7 +217,7 @@ namespace Norremex.Gpro.Pages
 
             string caption = Global.xmlDocument.Document.SelectSingleNode("/Lang/Setup7/MinThrTip/Title").InnerText;
             string messageBoxText = Global.xmlDocument.Document.SelectSingleNode("/Lang/Setup7/MinThrTip/Content").InnerText;
-            MessageBoxResult result = MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
         private void btnFullTHR_Click(object sender, RoutedEventArgs e)
@@ -233,7 +233,7 @@ namespace Norremex.Gpro.Pages
 
             string caption = Global.xmlDocument.Document.SelectSingleNode("/Lang/Setup7/MaxThrTip/Title").InnerText;
             string messageBoxText = Global.xmlDocument.Document.SelectSingleNode("/Lang/Setup7/MaxThrTip/Content").InnerText;
-            MessageBoxResult result = MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Information);
+            MessageBox.Show(messageBoxText, caption, MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
 
