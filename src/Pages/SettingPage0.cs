@@ -23,7 +23,7 @@ namespace Norremex.Gpro.Pages
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             Log.ToConsole(LogMsgType.Incoming, "SettingPage0 Loaded");
-            Norremex.Global.Informations.Page = (byte)GproPage.Setting0;
+            Norremex.Global.Informations.Page = (int)GproPage.Setting0;
             Norremex.Global.Informations.ALE_isInUsed = false;
             Norremex.Global.Informations.ELE_isInUsed = false;
             Norremex.Global.Informations.PIT_isInUsed = false;

@@ -70,7 +70,7 @@ namespace Norremex.Gpro.Pages
         {
 
             Log.ToConsole(LogMsgType.Incoming, "SettingPage5 Loaded");
-            Norremex.Global.Informations.Page = (byte)GproPage.Setting5;
+            Norremex.Global.Informations.Page = (int)GproPage.Setting5;
             Norremex.Global.Informations.ALE_isInUsed = false;
             Norremex.Global.Informations.ELE_isInUsed = false;
             Norremex.Global.Informations.PIT_isInUsed = true;
